@@ -21,6 +21,8 @@ namespace BelmeRex
 
     public App()
     {
+      // .NET has code page 1251 (log file, password, CSV export) only through this provider.
+      System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
       // Directory of the running assembly, not the working directory.
       _startuppath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
       this.InitLanguages();

@@ -1,4 +1,4 @@
-using BelmeRex.Communications;
+using Communications;
 using BelmeRex.Modem;
 using BelmeRex.Source;
 using CommonNamespace;
@@ -2534,7 +2534,7 @@ namespace BelmeRex
                 ModemDevice_ManufDataInt.Modifications Modification = (ModemDevice_ManufDataInt.Modifications)manuf.Modification;
                 switch (Modification)
                 {
-                    case ModemDevice_ManufDataInt.Modifications._001_streamoil_base_modification:
+                    case ModemDevice_ManufDataInt.Modifications._001_modification:
                         break;
                     case ModemDevice_ManufDataInt.Modifications._011_modification:
                         fRetVal = true;

@@ -241,6 +241,26 @@ namespace BelmeRex
         }
 
         /// <summary>
+        /// Unhooks the handlers, stops the watcher and clears _deviceWatcher, so the next
+        /// StartStopSearch starts a new one and late events from this watcher are ignored.
+        /// </summary>
+        private void StopBleDeviceWatcher()
+        {
+            if (_deviceWatcher != null)
+            {
+                AddDebugLog("StopBleDeviceWatcher");
+                _deviceWatcher.Added -= DeviceWatcher_Added;
+                _deviceWatcher.Updated -= DeviceWatcher_Updated;
+                _deviceWatcher.Removed -= DeviceWatcher_Removed;
+                _deviceWatcher.EnumerationCompleted -= DeviceWatcher_EnumerationCompleted;
+                _deviceWatcher.Stopped -= DeviceWatcher_Stopped;
+
+                _deviceWatcher.Stop();
+                _deviceWatcher = null;
+            }
+        }
+
+        /// <summary>
         /// Id is the key that keeps each device listed only once. Returns null when no entry
         /// matches.
         /// </summary>

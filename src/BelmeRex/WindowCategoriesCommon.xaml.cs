@@ -66,7 +66,7 @@ namespace BelmeRex
             this.RemoveLogicalChild(this.Content);
             App.LanguageChanged += OnLanguageChanged;
             
-            _pngGsmSignalStrengthOff = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("Resources/Pics/SignalStrength/signal_strengthOff.png", System.UriKind.Relative));
+            _pngGsmSignalStrengthOff = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("Resources/Pics/SignalStrength/signal_strength_off.png", System.UriKind.Relative));
             _pngGsmSignalStrength0 = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("Resources/Pics/SignalStrength/signal_strength0.png", System.UriKind.Relative));
             _pngGsmSignalStrength1 = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("Resources/Pics/SignalStrength/signal_strength1.png", System.UriKind.Relative));
             _pngGsmSignalStrength2 = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("Resources/Pics/SignalStrength/signal_strength2.png", System.UriKind.Relative));
@@ -111,7 +111,7 @@ namespace BelmeRex
                 
                 UpdateUIControls(_interParameters);
                 // Without parameters, the status is shown as closed.
-                UpdateConnectionsStatus(((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.closed));
+                UpdateConnectionsStatus(((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected));
             }
             catch (Exception)
             {
@@ -1080,7 +1080,7 @@ namespace BelmeRex
         {
             // The connection status is drawn again so that its text follows the newly selected
             // language.
-            UpdateConnectionsStatus(((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.closed));
+            UpdateConnectionsStatus(((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected));
         }
         private void listViewParams_SizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -1767,7 +1767,7 @@ namespace BelmeRex
 
                     cmd.Clear();
 
-                    cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_setup_service_cmd;
+                    cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
                     cmd.UShort = (ushort)batCnt;
                     // Capacity goes back to millionths, and the uint cast truncates: 2.5 becomes
                     // 2500000. The count is narrowed to ushort.

@@ -16,7 +16,6 @@ using Communications;
 using Flowmeter;
 using BelmeRex.Source;
 
-using BelmeRex.Views;
 using System.Windows.Controls.Primitives;
 using BelmeRex.Controls;
 
@@ -145,7 +144,7 @@ namespace BelmeRex
                 #endregion
                 #region Update UI
                 UpdateUIControls(this._interParameters);
-                UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.none);
+                UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
                 #endregion
             }
             catch (Exception)
@@ -226,7 +225,7 @@ namespace BelmeRex
         private void OnLanguageChanged(object sender, EventArgs e)
         {
             // The status line is rebuilt so it follows the new language.
-            UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.none);
+            UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
         }
         #endregion
         private void listViewParams_SizeChanged(object sender, SizeChangedEventArgs e)
@@ -320,7 +319,7 @@ namespace BelmeRex
             bool btnUpdateFlowmeterIsAllowedConnection = false;
 
             bool connected = GetConnected();
-            ILoggerDescription.ConnectionStatus status = (_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.none;
+            ILoggerDescription.ConnectionStatus status = (_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected;
 
             #region Set flags
             if (_interParameters != null)
@@ -501,7 +500,7 @@ namespace BelmeRex
                 {
                     BelmeRex.Modem.ModemDevice_ServiceCmd cmd = new BelmeRex.Modem.ModemDevice_ServiceCmd();
                     cmd.Clear();
-                    cmd.Cmd = (ushort)BelmeRex.Modem.ModemDevice_ServiceCmd.tServiceCmdCode.rtc_set_clock;
+                    cmd.Cmd = (ushort)BelmeRex.Modem.ModemDevice_ServiceCmd.tServiceCmdCode.set_date_time_service_cmd;
                     try
                     {
                         cmd.Chrono.Day = (byte)tm.Day;
@@ -585,7 +584,7 @@ namespace BelmeRex
                 {
                     BelmeRex.Modem.ModemDevice_ServiceCmd cmd = new BelmeRex.Modem.ModemDevice_ServiceCmd();
                     cmd.Clear();
-                    cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.battery_setup;
+                    cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
                     cmd.UShort = (ushort)batCnt;
                     // Capacity is scaled by 1,000,000 into a uint, so 2.5 becomes 2,500,000. The
                     // Extra tab divides by the same factor.
@@ -2060,7 +2059,7 @@ namespace BelmeRex
                         }
                         BelmeRex.Modem.ModemDevice_ServiceCmd cmd = new Modem.ModemDevice_ServiceCmd();
                         cmd.Clear();
-                        cmd.Cmd = (ushort)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.gsm_psens_connect;
+                        cmd.Cmd = (ushort)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.update_pressure_service_cmd;
                         SendServiceCmd(cmd);
                     }
                 }

@@ -67,7 +67,7 @@ namespace BelmeRex
         {
             try
             {
-                ILoggerDescription.ConnectionStatus status = ILoggerDescription.ConnectionStatus.unknown;
+                ILoggerDescription.ConnectionStatus status = ILoggerDescription.ConnectionStatus.disconnected;
                 if (_interParameters != null)
                 {
                     status = _interParameters.ConnectionStatus;
@@ -212,7 +212,7 @@ namespace BelmeRex
 
         private void OnLanguageChanged(object sender, EventArgs e)
         {
-            ILoggerDescription.ConnectionStatus status = ILoggerDescription.ConnectionStatus.unknown;
+            ILoggerDescription.ConnectionStatus status = ILoggerDescription.ConnectionStatus.disconnected;
             if (_interParameters != null)
             {
                 status = _interParameters.ConnectionStatus;
@@ -316,7 +316,7 @@ namespace BelmeRex
         /// </summary>
         private void UpdateUIControls(InterParameters interParameters)
         {
-            ILoggerDescription.ConnectionStatus status = ILoggerDescription.ConnectionStatus.unknown;
+            ILoggerDescription.ConnectionStatus status = ILoggerDescription.ConnectionStatus.disconnected;
             if (_interParameters != null)
             {
                 status = _interParameters.ConnectionStatus;

@@ -687,7 +687,7 @@ namespace BelmeRex
 
             ModemDevice_Status.ServCmdStatus cmdStatus;
 
-            ILoggerDescription.ConnectionStatus connectionStatus = ILoggerDescription.ConnectionStatus.unpaired;
+            ILoggerDescription.ConnectionStatus connectionStatus = ILoggerDescription.ConnectionStatus.disconnected;
 
             if (_interParameters != null)
             {

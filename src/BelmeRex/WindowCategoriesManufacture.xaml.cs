@@ -1,7 +1,7 @@
 using CommonNamespace;
 using BelmeRex.Source;
 using BelmeRex.Modem;
-using BelmeRex.Modem.ModemDevice;
+using static BelmeRex.Modem.ModemDevice;
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -110,7 +110,7 @@ namespace BelmeRex
 				}
 				this.UpdateUIControls(this._interParameters);
 				// Without parameters the status is shown as not connected.
-				this.UpdateConnectionsStatus((this._interParameters != null) ? this._interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.notConnected);
+				this.UpdateConnectionsStatus((this._interParameters != null) ? this._interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
 			}
 			catch (Exception)
 			{
@@ -187,7 +187,7 @@ namespace BelmeRex
 
 		private void OnLanguageChanged(object sender, EventArgs e)
 		{
-			this.UpdateConnectionsStatus((this._interParameters != null) ? this._interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.notConnected);
+			this.UpdateConnectionsStatus((this._interParameters != null) ? this._interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
 		}
 
 		private void listViewParams_SizeChanged(object sender, SizeChangedEventArgs e)

@@ -1,4 +1,4 @@
-using BelmeRex.Communications;
+using Communications;
 using BelmeRex.Modem;
 using BelmeRex.Source;
 using CommonNamespace;
@@ -157,7 +157,7 @@ namespace BelmeRex
 
 			// The flowmeter row starts in the wait state, so its check button is enabled as soon
 			// as a connection is paired.
-			this._readModemStatus.Status = (byte)ModemDevice_Status.tGSMCmdStatus.wait_tGSMCmdStatus;
+			this._readModemStatus.Status = (byte)ModemDevice_Status.tGSMCmdStatus.idle_tGSMCmdStatus;
 			this._readModemStatus.Result = (byte)ModemDevice_Status.tGSMCmdResult.wait_tGSMCmdResult;
 
 			// Just create the images once, and reuse Icons later.
@@ -226,7 +226,7 @@ namespace BelmeRex
 			{
 				UpdateUIControls(_interParameters);
 				// Without parameters, the header shows the none status.
-				UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.none);
+				UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
 			}
 			catch (Exception) { }
 		}
@@ -275,7 +275,7 @@ namespace BelmeRex
 
 		private void OnLanguageChanged(object sender, EventArgs e)
 		{
-			UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.none);
+			UpdateConnectionsStatus(_interParameters != null ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
 			UpdateUIControls(_interParameters);
 		}
 
@@ -470,7 +470,7 @@ namespace BelmeRex
 					ModemDevice_ServiceCmd serviceCmd = new ModemDevice_ServiceCmd();
 					serviceCmd.Clear();
 
-					serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_batt_params_service_cmd;
+					serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
 
 					// Capacity is scaled by 1e6 before sending. For example, 19.5 becomes
 					// 19500000.
@@ -871,39 +871,39 @@ namespace BelmeRex
 					{
 						// Unknown strength codes fall into the zero case and are forced to zero.
 						// That keeps the StrGSMSignal lookup on a valid index.
-						case (byte)ModemDevice_Status.tGSMSignal.zero_tGSMSignal:
+						case (byte)ModemDevice_Status.tGsmStrength.less_105dBm_gsmSignalStrength:
 						default:
-							signalStrength = (byte)ModemDevice_Status.tGSMSignal.zero_tGSMSignal;
+							signalStrength = (byte)ModemDevice_Status.tGsmStrength.less_105dBm_gsmSignalStrength;
 							image.Source = _pngGsmSignalStrength0;
 							label.Content = connected ? ModemDevice_Status.StrGSMSignal[signalStrength] : str_exc;
 							label.Foreground = connected ? Brushes.Red : Brushes.DarkBlue;
 							break;
 
-						case (byte)ModemDevice_Status.tGSMSignal.low_tGSMSignal:
+						case (byte)ModemDevice_Status.tGsmStrength.less_93dBm_gsmSignalStrength:
 							image.Source = _pngGsmSignalStrength1;
 							label.Content = connected ? ModemDevice_Status.StrGSMSignal[signalStrength] : str_exc;
 							label.Foreground = connected ? Brushes.Pink : Brushes.DarkBlue;
 							break;
 
-						case (byte)ModemDevice_Status.tGSMSignal.fair_tGSMSignal:
+						case (byte)ModemDevice_Status.tGsmStrength.less_81dBm_gsmSignalStrength:
 							image.Source = _pngGsmSignalStrength2;
 							label.Content = connected ? ModemDevice_Status.StrGSMSignal[signalStrength] : str_exc;
 							label.Foreground = connected ? Brushes.Goldenrod : Brushes.DarkBlue;
 							break;
 
-						case (byte)ModemDevice_Status.tGSMSignal.ok_tGSMSignal:
+						case (byte)ModemDevice_Status.tGsmStrength.less_69dBm_gsmSignalStrength:
 							image.Source = _pngGsmSignalStrength3;
 							label.Content = connected ? ModemDevice_Status.StrGSMSignal[signalStrength] : str_exc;
 							label.Foreground = connected ? Brushes.Goldenrod : Brushes.DarkBlue;
 							break;
 
-						case (byte)ModemDevice_Status.tGSMSignal.good_tGSMSignal:
+						case (byte)ModemDevice_Status.tGsmStrength.less_57dBm_gsmSignalStrength:
 							image.Source = _pngGsmSignalStrength4;
 							label.Content = connected ? ModemDevice_Status.StrGSMSignal[signalStrength] : str_exc;
 							label.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkBlue;
 							break;
 
-						case (byte)ModemDevice_Status.tGSMSignal.excellence_tGSMSignal:
+						case (byte)ModemDevice_Status.tGsmStrength.more_57dBm_gsmSignalStrength:
 							image.Source = _pngGsmSignalStrength5;
 							label.Content = connected ? ModemDevice_Status.StrGSMSignal[signalStrength] : str_exc;
 							label.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkBlue;
@@ -925,7 +925,7 @@ namespace BelmeRex
 						ModemDevice_ServiceCmd serviceCmd = new ModemDevice_ServiceCmd();
 						serviceCmd.Clear();
 
-						serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.switch_sim_service_cmd;
+						serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.switch_active_sim_service_cmd;
 
 						SendServiceCmd(serviceCmd);
 					}
@@ -1022,7 +1022,7 @@ namespace BelmeRex
 						ModemDevice_ServiceCmd serviceCmd = new ModemDevice_ServiceCmd();
 						serviceCmd.Clear();
 
-						serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.synchro_rtc_service_cmd;
+						serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.sync_clock_service_cmd;
 						// For this command ULong carries the sync timeout rather than a value.
 						serviceCmd.ULong = (uint)ModemDevice_ServiceCmd.tSyncTimeout.def_timeout_period;
 
@@ -1087,7 +1087,7 @@ namespace BelmeRex
 						ModemDevice_ServiceCmd serviceCmd = new ModemDevice_ServiceCmd();
 						serviceCmd.Clear();
 
-						serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.read_psensor_service_cmd;
+						serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.update_pressure_service_cmd;
 
 						SendServiceCmd(serviceCmd);
 					}
@@ -1227,7 +1227,7 @@ namespace BelmeRex
 					ModemDevice_ServiceCmd serviceCmd = new ModemDevice_ServiceCmd();
 					serviceCmd.Clear();
 					
-					serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_batt_params_service_cmd;
+					serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
 					// UShort carries the battery count, as in SendBatterySetup. This button always
 					// writes two.
 					serviceCmd.UShort = 2;
@@ -1469,7 +1469,7 @@ namespace BelmeRex
 		private void buttonDisconnect_Click(object sender, RoutedEventArgs e)
 		{
 			if (this._callConnectDisconnect != null)
-				this._callConnectDisconnect(false, BelmeRex.Communications.CommunicationParams.tType.size);
+				this._callConnectDisconnect(false, Communications.CommunicationParams.tType.size);
 		}
 
 		private void buttonConnectBLE_Click(object sender, RoutedEventArgs e)

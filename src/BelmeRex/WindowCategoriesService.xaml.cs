@@ -160,7 +160,7 @@ namespace BelmeRex
                 }
                 UpdateUIControls(_interParameters);
                 // With no parameters the status is shown as unpaired.
-                this.UpdateConnectionsStatus((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.unpaired);
+                this.UpdateConnectionsStatus((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
             }
 
             catch (Exception excp)
@@ -344,7 +344,7 @@ namespace BelmeRex
         #region OnLanguageChanged message handling
         private void OnLanguageChanged(object sender, EventArgs e)
         {
-            UpdateConnectionsStatus((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.unpaired);
+            UpdateConnectionsStatus((_interParameters != null) ? _interParameters.ConnectionStatus : ILoggerDescription.ConnectionStatus.disconnected);
         }
         #endregion
 
@@ -763,7 +763,7 @@ namespace BelmeRex
                             BelmeRex.Modem.ModemDevice_ServiceCmd cmd =
                                 new Modem.ModemDevice_ServiceCmd();
                             cmd.Clear();
-                            cmd.Cmd = (UInt16)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.single_battery_service_cmd;
+                            cmd.Cmd = (UInt16)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
                             // The count sent is fixed at 2. The hidden comboNumberOfBatteries is
                             // not read here.
                             cmd.UShort = (UInt16)(1 + 1);
@@ -850,7 +850,7 @@ namespace BelmeRex
                             BelmeRex.Modem.ModemDevice_ServiceCmd cmd =
                                 new Modem.ModemDevice_ServiceCmd();
                             cmd.Clear();
-                            cmd.Cmd = (UInt16)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.switch_battery_service_cmd;
+                            cmd.Cmd = (UInt16)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.switch_active_battery_service_cmd;
                             // The combo values are zero-based while their labels are one-based, so
                             // choosing "3" sends 2. SelectedIndex is set to 0 in the constructor,
                             // so an item is selected from the start.

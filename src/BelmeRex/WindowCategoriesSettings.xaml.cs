@@ -2,25 +2,17 @@ namespace BelmeRex {
     using System;
     using System.Windows;
     using System.Windows.Controls;
-    using AppEvents;
     using BelmeRex.Modem;
     using BelmeRex.Source;
-    using Common;
     using static BelmeRex.WindowModemSettingsDlg;
     using CommonNamespace;
     using static BelmeRex.Modem.ModemDevice_ParamsDescr.Param;
     using static BelmeRex.Modem.ModemDevice_ParamsDescr;
     using System.Text;
-    using static BelmeRex.Controls.WindowStatisticsSettings;
-    using static BelmeRex.Modem.ModemDevice_DataInterpretator;
-    using static BelmeRex.Modem.ModemDevice_SettingssInterpretator;
     using System.Windows.Input;
     using Microsoft.Win32;
-    using static BelmeRex.Sessions;
-    using static BelmeRex.PageSettingsModem;
     using static BelmeRex.Modem.ModemDevice;
     using BelmeRex.Controls;
-    using BelmeRex.Source.ModemSettingsProfiles;
 
     /// <summary>
     /// Interaction logic for WindowCategoriesSettings.xaml
@@ -105,7 +97,7 @@ namespace BelmeRex {
                     UpdateValues();
                 }
                 UpdateUIControls(_interParameters);
-                UpdateConnectionsStatus(_interParameters==null?ILoggerDescription.ConnectionStatus.unknown:_interParameters.ConnectionStatus);
+                UpdateConnectionsStatus(_interParameters==null?ILoggerDescription.ConnectionStatus.disconnected:_interParameters.ConnectionStatus);
             } catch (Exception) {
             }
         }
@@ -164,7 +156,7 @@ namespace BelmeRex {
         private void OnLanguageChanged(object sender, EventArgs e) {
             // A language change re-renders the status label and the control's captions; nothing
             // else depends on the language.
-            UpdateConnectionsStatus(_interParameters == null ? ILoggerDescription.ConnectionStatus.unknown : _interParameters.ConnectionStatus);
+            UpdateConnectionsStatus(_interParameters == null ? ILoggerDescription.ConnectionStatus.disconnected : _interParameters.ConnectionStatus);
             if(_ctrlModemSettings != null)
               _ctrlModemSettings.UpdateNames();
         }

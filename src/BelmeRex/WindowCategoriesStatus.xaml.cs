@@ -92,7 +92,7 @@ namespace BelmeRex
 
                 UpdateConnectionsStatus(_interParameters!=null ?
                         _interParameters.ConnectionStatus :
-                        ILoggerDescription.ConnectionStatus.fully_closed);
+                        ILoggerDescription.ConnectionStatus.disconnected);
             }
             catch (Exception)
             {
@@ -547,7 +547,7 @@ namespace BelmeRex
             // Re-renders the header so that the label follows the newly selected language.
             UpdateConnectionsStatus(_interParameters!=null ?
                     _interParameters.ConnectionStatus :
-                    ILoggerDescription.ConnectionStatus.fully_closed);
+                    ILoggerDescription.ConnectionStatus.disconnected);
         }
 
         private void

@@ -1,5 +1,4 @@
 namespace BelmeRex {
-    using BelmeRex.Attributes.Atributes_System;
     using CommonNamespace;
     using System;
     using System.Windows;

@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading;
 using System.IO.Ports;
 using CommonNamespace;
-using ModbusProtocolNamespace;
 
 namespace Communications
 {

@@ -1,4 +1,4 @@
-using BelmeRex.Modem.ModemDevice_Settings;
+using static BelmeRex.Modem.ModemDevice_Settings;
 using System;
 using System.Windows.Controls;
 

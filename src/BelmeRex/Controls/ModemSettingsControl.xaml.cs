@@ -1,5 +1,4 @@
 using BelmeRex.Modem;
-using BelmeRex.Modem.Exceptions;
 using static BelmeRex.Modem.ModemDevice_Settings;
 using CommonNamespace;
 using System;
@@ -421,10 +420,10 @@ namespace BelmeRex.Controls
             #region Permissions
             try
             {
-                checkBLEAllways.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_WAKEUP_BLE_EN);
-                checkFirmwareUpdateDisableBle.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_BLE_DIS);
-                checkFirmwareUpdateDisableRs485.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_RS485_DIS);
-                checkFirmwareUpdateDisableGsm.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_GSM_DIS);
+                checkBLEAllways.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.ble_const_work_permissions);
+                checkFirmwareUpdateDisableBle.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_ble_permissions);
+                checkFirmwareUpdateDisableRs485.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_rs485_permissions);
+                checkFirmwareUpdateDisableGsm.IsChecked = Bits.GET_BIT(settings.Permissions.Flags, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_gsm_permissions);
             }
             catch (Exception ex) { }
             #endregion
@@ -787,10 +786,10 @@ namespace BelmeRex.Controls
                     // This is a read-modify-write, so flags other than the four handled below keep
                     // their stored values.
                     uint perm = settings.Permissions.Flags;
-                    if (checkBLEAllways.IsChecked.Value && _enableShowBLEConst) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_WAKEUP_BLE_EN); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_WAKEUP_BLE_EN);
-                    if (checkFirmwareUpdateDisableBle.IsChecked.Value) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_BLE_DIS); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_BLE_DIS);
-                    if (checkFirmwareUpdateDisableRs485.IsChecked.Value) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_RS485_DIS); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_RS485_DIS);
-                    if (checkFirmwareUpdateDisableGsm.IsChecked.Value) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_GSM_DIS); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings_Permissions.tFlagsBits.BIT_UPDATE_BY_GSM_DIS);
+                    if (checkBLEAllways.IsChecked.Value && _enableShowBLEConst) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.ble_const_work_permissions); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.ble_const_work_permissions);
+                    if (checkFirmwareUpdateDisableBle.IsChecked.Value) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_ble_permissions); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_ble_permissions);
+                    if (checkFirmwareUpdateDisableRs485.IsChecked.Value) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_rs485_permissions); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_rs485_permissions);
+                    if (checkFirmwareUpdateDisableGsm.IsChecked.Value) Bits.SET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_gsm_permissions); else Bits.RESET_BIT(ref perm, (int)ModemDevice_Settings.ModemDevice_Permissions.tPermissions.firmware_update_gsm_permissions);
                     settings.Permissions.Flags = perm;
                 }
                 catch (Exception ex) { }

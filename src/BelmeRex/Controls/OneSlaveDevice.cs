@@ -1,4 +1,4 @@
-using BelmeRex.Modem.ModemDevice_Slaves;
+using static BelmeRex.Modem.ModemDevice_Slaves;
 using System;
 using System.Windows.Controls;
 

@@ -722,7 +722,7 @@ namespace BelmeRex.Modem
 			{
 				int len = 0;
 				ushort addr = ModemDevice_Version.Addr;
-				uint size = ModemDevice_Version.Size;
+				uint size = (uint)ModemDevice_Version.Size;
 				byte[] dataDst = _data.MemoryMap.MemoryMap;
 
 				NotifyInformation(CommonNamespace.StringProvider.GetString("Queries_GetVersion"));
@@ -765,7 +765,7 @@ namespace BelmeRex.Modem
 			{
 				int len = 0;
 				ushort addr = ModemDevice_ManufData.Addr;
-				uint size = ModemDevice_ManufData.Size;
+				uint size = (uint)ModemDevice_ManufData.Size;
 				byte[] dataDst = _data.MemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
@@ -799,7 +799,7 @@ namespace BelmeRex.Modem
 			{
 				int len = 0;
 				ushort addr = ModemDevice_Settings.Addr;
-				uint size = ModemDevice_Settings.Size;
+				uint size = (uint)ModemDevice_Settings.Size;
 				byte[] dataDst = _data.MemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
@@ -833,7 +833,7 @@ namespace BelmeRex.Modem
 			{
 				int len = 0;
 				ushort addr = ModemDevice_Status.Addr;
-				uint size = ModemDevice_Status.Size;
+				uint size = (uint)ModemDevice_Status.Size;
 				byte[] dataDst = _data.MemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
@@ -867,7 +867,7 @@ namespace BelmeRex.Modem
 			{
 				int len = 0;
 				ushort addr = ModemDevice_BatterySetup.Addr;
-				uint size = ModemDevice_BatterySetup.Size;
+				uint size = (uint)ModemDevice_BatterySetup.Size;
 				byte[] dataDst = _data.MemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
@@ -2740,7 +2740,7 @@ namespace BelmeRex.Modem
 								callOnReadFlowmeter(MainWindow.tState.start_state, _readFlowmeterResult, _slaveMemoryMap);
 							}
 							ModemDevice_ServiceCmd cmdSettingsWrite = new ModemDevice_ServiceCmd();
-							cmdSettingsWrite.Cmd = (byte)ModemDevice_ServiceCmd.tServiceCmdCode.start_read_flowmeter_service_cmd;
+							cmdSettingsWrite.Cmd = (byte)ModemDevice_ServiceCmd.tServiceCmdCode.ble_rs485_transit_enable_service_cmd;
 							cmdSettingsWrite.UShort = (ushort)0;
 							if ((result = SendServiceCmd(cmdSettingsWrite)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 							{
@@ -2811,7 +2811,7 @@ namespace BelmeRex.Modem
 						///Отключаемся, если подключались
 						{
 							ModemDevice_ServiceCmd cmdSettingsWrite = new ModemDevice_ServiceCmd();
-							cmdSettingsWrite.Cmd = (byte)ModemDevice_ServiceCmd.tServiceCmdCode.stop_read_flowmeter_service_cmd;
+							cmdSettingsWrite.Cmd = (byte)ModemDevice_ServiceCmd.tServiceCmdCode.ble_rs485_transit_disable_service_cmd;
 							if ((result = SendServiceCmd(cmdSettingsWrite)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 							{
 								// The result becomes true only when the closing command is

@@ -64,6 +64,14 @@ namespace BelmeRex.Modem
             size_protocol = 5
         }
 
+        /// <summary>
+        /// ULong of sync_clock_service_cmd: 0 lets the modem use its default sync timeout.
+        /// </summary>
+        internal enum tSyncTimeout : uint
+        {
+            def_timeout_period = 0
+        }
+
         private ushort _cmd;  // 0
         private ushort _ushort;    // 2
         private uint _uint;      // 4

@@ -315,6 +315,13 @@ namespace BelmeRex.Modem
             size_cgreg,
             undefined_cgreg = 0xFF
         };
+        /// <summary>
+        /// GsmOn values: 0 while the GSM task has not completed its start.
+        /// </summary>
+        public enum tActive
+        {
+            not_completed_tActive = 0
+        };
         public enum tGsmStrength
         {
             less_105dBm_gsmSignalStrength,  //RSSI < -105 dBm;    AT RSSI=0

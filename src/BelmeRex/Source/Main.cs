@@ -76,14 +76,14 @@ namespace BelmeRex.Source
         }
 
         /// <summary>
-        /// Returns true whenever FindAnyKey reports anything other than Ok; the error text it fills
-        /// in is discarded.
+        /// Returns true when FindAnyKey finds a key (anything other than None_KeyType); the error
+        /// text it fills in is discarded.
         /// </summary>
         internal bool FindElectronicKey()
         {
             string strError = "";
-            AuthorizationErrors res = _auth.FindAnyKey(ref strError);
-            return res != AuthorizationErrors.Ok;
+            AutorizationClass.KeyType res = _auth.FindAnyKey(ref strError);
+            return res != AutorizationClass.KeyType.None_KeyType;
         }
 
         internal bool CryptOnElectronicKey(byte[] array, int length, UInt16 devtype, UInt32 serial, StringByReference strerror)

@@ -604,7 +604,7 @@ namespace BelmeRex.Source
                         _communicationChannel.Params.ComParity = System.IO.Ports.Parity.Odd;
                     }
 
-                   if (_communicationChannel.Connect() == CommunicationChannel.tReadWriteResult.OK)
+                   if (_communicationChannel.Connect() == ILoggerDescription.TypeError.no_error)
                     {
                         OnConnectionsStatusChanged(ILoggerDescription.ConnectionStatus.connected);
                         res = true;
@@ -662,7 +662,7 @@ namespace BelmeRex.Source
                     // A clean step after the device has been reached reports paired; a timeout
                     // drops back to connected (link up, device not answering). Other errors leave
                     // the status unchanged.
-                    if ((res = _modemDevice.WorkLoop()) == ILoggerDescription.TypeError.noerror)
+                    if ((res = _modemDevice.WorkLoop()) == ILoggerDescription.TypeError.no_error)
                     {
                         if (_modemDevice.WasConnected)
                         {
