@@ -20,7 +20,7 @@ namespace CommonNamespace
         }
 
         /// <summary>
-        /// CRC-16 of the "Piterflow RS" (modbusrtuddd) and HART peer-to-peer frames: the same
+        /// CRC-16 of the modbusrtuddd and HART peer-to-peer frames: the same
         /// polynomial and byte order as Crc16, started from 0x0000 instead of 0xFFFF.
         /// </summary>
         public static ushort Crc16DDD(byte[] buffer, int len)

@@ -12,14 +12,10 @@ namespace CommonNamespace
     /// </summary>
     public static class Common
     {
-        private static readonly Encoding _encoding;
-
-        static Common()
-        {
-            // Code page 1251 exists only through this provider; registering again is harmless.
-            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-            _encoding = Encoding.GetEncoding(1251);
-        }
+        /// <summary>
+        /// Code page 1251: App registers its provider at start.
+        /// </summary>
+        private static Encoding _encoding { get { return Encoding.GetEncoding(1251); } }
 
         /// <summary>
         /// Text of the len-byte field at offset, up to its first zero byte.

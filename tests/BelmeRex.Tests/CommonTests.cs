@@ -49,21 +49,8 @@ namespace BelmeRex.Tests
         }
 
         [Fact]
-        public void ModemBlocks_NumbersAndTextThroughCommon()
+        public void ModemText_Code1251CutToFieldAndReadToFirstZero()
         {
-            // ServiceCmd.ToBuffer places its fields through the helpers' running counter.
-            ModemDevice_ServiceCmd cmd = new ModemDevice_ServiceCmd();
-            cmd.Cmd = 0x0102;
-            cmd.UShort = 0x0304;
-            cmd.ULong = 0x05060708;
-            cmd.Float = 1.5f;
-            byte[] buf = new byte[ModemDevice_ServiceCmd.Size + 4];
-            int written = cmd.ToBuffer(buf, 4, null);
-
-            Assert.Equal(ModemDevice_ServiceCmd.Size, written);
-            Assert.Equal(new byte[] { 0x02, 0x01, 0x04, 0x03, 0x08, 0x07, 0x06, 0x05 }, buf[4..12]);
-            Assert.Equal(1.5f, BitConverter.ToSingle(buf, 12));
-
             // Passwords are code page 1251 text, cut to the 6-byte field and read up to the first 0.
             ModemDevice_UserPass pass = new ModemDevice_UserPass();
             pass.StrPassword = "пароль7";

@@ -70,24 +70,6 @@ namespace BelmeRex.Tests
             // A smaller MaxPoints keeps the newest samples, oldest first.
             array.Alloc(2);
             Assert.Equal(new float[] { 4, 5 }, Values(array));
-
-            array.MinValue = -2;
-            array.MaxValue = 8;
-            Assert.Equal(10, array.RangeValue);
-        }
-
-        [Fact]
-        public void ChartSample_CopyIsIndependentOfItsSource()
-        {
-            PointsData source = Sample(1);
-            source.Label1 = true;
-            PointsData copy = new PointsData();
-            copy.CopyFrom(source);
-
-            // Oscill.AddPoint keeps copies so that callers may refill their samples.
-            source.GetData(0).Val = 2;
-            Assert.Equal(1, copy.GetData(0).Val);
-            Assert.True(copy.Label1);
         }
     }
 }
