@@ -3,14 +3,17 @@ using System;
 namespace CommonNamespace
 {
     /// <summary>
-    /// Date as DD.MM.YYYY and time as HH:MM:SS, for the log lines and the date boxes of the
-    /// developer page.
+    /// Date and time text for the log lines and the date boxes of the developer page.
     /// </summary>
     public static class DateFormatter
     {
+        /// <summary>
+        /// The short date of the current culture (DD.MM.YYYY in Russian), so that the developer
+        /// page's DateTime.Parse reads it back under the same culture.
+        /// </summary>
         public static string Date_DDMMYYYY(DateTime dt)
         {
-            return Date_DDMMYYYY(dt.Day, dt.Month, dt.Year);
+            return dt.ToString("d");
         }
 
         public static string Date_DDMMYYYY(int day, int month, int year)

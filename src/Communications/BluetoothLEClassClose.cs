@@ -1,26 +1,33 @@
+using Windows.Devices.Bluetooth;
+using Windows.Devices.Bluetooth.GenericAttributeProfile;
+
 namespace Communications
 {
     partial class BluetoothLEClass
     {
         /// <summary>
         /// Stops the notifications, closes the GATT session of the UART service and releases the
-        /// device. Exceptions reach the caller (CloseConnection reports them).
+        /// device. The fields are cleared first, so a failed close does not block the next
+        /// connection; exceptions reach the caller (CloseConnection reports them).
         /// </summary>
         internal void CloseAll()
         {
-            if (_rxchar != null)
-            {
-                _rxchar.ValueChanged -= Characteristic_ValueChanged;
-                // Both characteristics belong to the one UART service; disposing it closes its
-                // session.
-                _rxchar.Service.Dispose();
-            }
+            GattCharacteristic rx = _rxchar;
+            BluetoothLEDevice device = _device;
+
             _rxchar = null;
             _txchar = null;
-            if (_device != null)
+            _device = null;
+            if (rx != null)
             {
-                _device.Dispose();
-                _device = null;
+                rx.ValueChanged -= Characteristic_ValueChanged;
+                // Both characteristics belong to the one UART service; disposing it closes its
+                // session.
+                rx.Service.Dispose();
+            }
+            if (device != null)
+            {
+                device.Dispose();
             }
         }
     }

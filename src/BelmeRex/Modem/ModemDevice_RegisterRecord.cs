@@ -15,8 +15,8 @@ namespace BelmeRex.Modem
     ///  54  ushort Voltage         supply voltage, mV
     ///  56  uint   BatCapLeft      battery capacity left, uAh
     ///  60  float  ConsumptionMom  momentary consumption, mA
-    /// The records of a batch follow each other from register Addr (0x9D0), just after the
-    /// ArchAsyncInfo block (0x9C8); five records take 160 registers and fit one 0x48 frame.
+    /// The records of a batch follow each other from register Addr (0x922): five records take
+    /// 160 registers, end just before the ValueType block (0x9C2) and fit one 0x48 frame.
     /// </summary>
     class ModemDevice_RegisterRecord
     {
@@ -28,7 +28,7 @@ namespace BelmeRex.Modem
         }
         public static ushort Addr
         {
-            get { return (0x9d0); }
+            get { return (0x922); }
         }
 
         /// <summary>
