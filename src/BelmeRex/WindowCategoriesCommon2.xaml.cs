@@ -1043,7 +1043,7 @@ namespace BelmeRex
                 {
                     if (connected == true)
                     {
-                        switch ((BelmeRex.Modem.ModemDevice_Status.tCGREGStatus)data.Status.GsmStatus)
+                        switch ((BelmeRex.Modem.ModemDevice_Status.tCGREGStatus)data.Status.GprsStatus)
                         {
                             case BelmeRex.Modem.ModemDevice_Status.tCGREGStatus.not_registered_not_searching_cgreg:
                                 {

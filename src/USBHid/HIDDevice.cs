@@ -137,11 +137,11 @@ namespace USBHid
       {
          TrackSerialNumbers.HidStatus retVal = TrackSerialNumbers.HidStatus.HID_DEVICE_UNKNOWN_ERROR;
          Guid hidGuid = Guid.Empty;
-         int hDevInfo;
+         IntPtr hDevInfo;
          SP_DEVICE_INTERFACE_DATA strtInterfaceData;
          ClassDevsFlags DigCFlags;
 
-         int hDevInfoData = 0;
+         IntPtr hDevInfoData = IntPtr.Zero;
 
          // Get the HID GUID value
          USBApi.HidD_GetHidGuid(ref hidGuid);

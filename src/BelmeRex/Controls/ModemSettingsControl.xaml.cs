@@ -181,6 +181,8 @@ namespace BelmeRex.Controls
 
         public void UpdateNames()
         {
+            foreach (AbonentControl abonent in _abonents)
+                abonent.UpdateNames();
         }
 
         /// <summary>

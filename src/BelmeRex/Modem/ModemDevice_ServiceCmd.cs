@@ -65,11 +65,11 @@ namespace BelmeRex.Modem
         }
 
         /// <summary>
-        /// ULong of sync_clock_service_cmd: 0 lets the modem use its default sync timeout.
+        /// ULong of sync_clock_service_cmd: the sync timeout, ms (the Launching page sends 5000).
         /// </summary>
         internal enum tSyncTimeout : uint
         {
-            def_timeout_period = 0
+            def_timeout_period = 5000
         }
 
         private ushort _cmd;  // 0
