@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using System.Reflection;
 using CommonNamespace;
 
 namespace Communications
@@ -29,30 +28,6 @@ namespace Communications
         }
 
         /// <summary>
-        /// "Void Run(Int32, Int32)" on 10.0.0.1:502 gives "SocketClass : Run(...) (10.0.0.1:502) : ",
-        /// as in CommPortClass.
-        /// </summary>
-        internal string GetMethodName(MethodBase b)
-        {
-            int nPos;
-            int nPosStart;
-            int nPosEnd;
-            string strClassFunction = b.ToString();
-            nPos = strClassFunction.IndexOf(" ");
-            if (nPos != -1)
-                strClassFunction = strClassFunction.Remove(0, nPos + 1);
-            nPosStart = strClassFunction.IndexOf('(');
-            nPosEnd = strClassFunction.IndexOf(')');
-            if (nPosStart != -1 && nPosEnd != -1 && nPosEnd > nPosStart)
-            {
-                strClassFunction = strClassFunction.Remove(nPosStart + 1, (nPosEnd - nPosStart) - 1);
-                if ((nPosEnd - nPosStart) > 1)
-                    strClassFunction = strClassFunction.Insert(nPosStart + 1, "...");
-            }
-            return GetType().Name + " : " + strClassFunction + " (" + _name + ") : ";
-        }
-
-        /// <summary>
         /// Get and clear last error
         /// </summary>
         /// <returns>last error string or OperationCompleted</returns>
@@ -75,7 +50,7 @@ namespace Communications
         }
 
         /// <summary>
-        /// Notify an exception on a method
+        /// Notify an exception on a method, as "SocketClass : OpenSocket (10.0.0.1:502) : text"
         /// </summary>
         /// <param name="method">method generating the exception</param>
         /// <param name="exception">exception info</param>
@@ -83,7 +58,7 @@ namespace Communications
         {
             if (_logger != null)
                 _logger.OnException(ILoggerDescription.ExceptionSource.CommunicationChannel,
-                    method + exception);
+                    GetType().Name + " : " + method + " (" + _name + ") : " + exception);
         }
 
         /// <summary>
@@ -106,7 +81,7 @@ namespace Communications
             }
             catch (Exception exc)
             {
-                NotifyException(GetMethodName(MethodInfo.GetCurrentMethod()), exc.Message);
+                NotifyException("OpenSocket", exc.Message);
                 _strLastError = exc.Message;
                 errorOperation = ILoggerDescription.TypeError.commerror_error;
                 if (_socket != null)
@@ -137,7 +112,7 @@ namespace Communications
             }
             catch (Exception exc)
             {
-                NotifyException(GetMethodName(MethodInfo.GetCurrentMethod()), exc.Message);
+                NotifyException("CloseSocket", exc.Message);
                 _strLastError = exc.Message;
                 errorOperation = ILoggerDescription.TypeError.commerror_error;
             }
@@ -166,7 +141,7 @@ namespace Communications
             }
             catch (Exception exc)
             {
-                NotifyException(GetMethodName(MethodInfo.GetCurrentMethod()), exc.Message);
+                NotifyException("WriteData", exc.Message);
                 _strLastError = exc.Message;
                 errorOperation = ILoggerDescription.TypeError.commerror_error;
             }
@@ -227,7 +202,7 @@ namespace Communications
             }
             catch (Exception exc)
             {
-                NotifyException(GetMethodName(MethodInfo.GetCurrentMethod()), exc.Message);
+                NotifyException("ReadAnyData", exc.Message);
                 _strLastError = exc.Message;
                 nBytesRead = 0;
                 errorOperation = ILoggerDescription.TypeError.commerror_error;
