@@ -63,5 +63,24 @@ namespace BelmeRex.Tests
             pass.FromBuffer(field, 0, null);
             Assert.Equal("ab", pass.StrPassword);
         }
+
+        [Fact]
+        public void FloatText_PointShownCommaOrPointAcceptedInEitherCulture()
+        {
+            System.Globalization.CultureInfo saved = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                // The program switches the culture with the language (App.Language).
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ru-RU");
+                Assert.Equal("1.500", FloatFormatter.Set(1.5f, "F3"));
+                Assert.Equal(2.25f, FloatFormatter.Get("2,25"));
+                Assert.Equal(2.25, FloatFormatter.GetD("2.25"));
+                Assert.Throws<FormatException>(() => FloatFormatter.Get("2,2,5x"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = saved;
+            }
+        }
     }
 }
