@@ -277,6 +277,8 @@ namespace BelmeRex {
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e) {
             if (_interParameters != null) {
+                // Starts from the settings read from the modem, so the fields the page does not show keep their values.
+                _interParameters.MainManager.ModemDevice.Data.Settings4Write.CopyFrom(_interParameters.MainManager.ModemDevice.Data.Settings);
                 if (_ctrlModemSettings != null && CollectSettings(_ctrlModemSettings, _interParameters.MainManager.ModemDevice.Data.Settings4Write, _interParameters.MainManager.ModemDevice.Data.Version)) {
                     int i;
                     byte[] newBufInMem;

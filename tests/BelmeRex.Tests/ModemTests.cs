@@ -67,6 +67,25 @@ namespace BelmeRex.Tests
         }
 
         [Fact]
+        public void SettingsForWrite_StartsFromEverySettingReadFromTheModem()
+        {
+            // The Settings page's Write copies the read settings into Settings4Write before its
+            // controls are collected, so nothing the page does not show may be lost on the copy.
+            byte[] read = new byte[ModemDevice_Settings.Size];
+            new Random(7).NextBytes(read);
+            ModemDevice_Settings settings = new ModemDevice_Settings();
+            settings.FromBuffer(read, 0, null);
+            ModemDevice_Settings settings4Write = new ModemDevice_Settings();
+            settings4Write.CopyFrom(settings);
+
+            byte[] expected = new byte[ModemDevice_Settings.Size];
+            byte[] written = new byte[ModemDevice_Settings.Size];
+            settings.ToBuffer(expected, 0, null);
+            settings4Write.ToBuffer(written, 0, null);
+            Assert.Equal(expected, written);
+        }
+
+        [Fact]
         public void SettingsFile_SaveThenOpenRestoresVersionAndSettings()
         {
             string path = Path.GetTempFileName();
