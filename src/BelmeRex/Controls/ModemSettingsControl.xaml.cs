@@ -155,6 +155,7 @@ namespace BelmeRex.Controls
                 smdPressureContainer.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
                 
                 _enableShowPSens = value;
+                updateDP1Enable();
             }
             get
             {
@@ -1137,7 +1138,7 @@ namespace BelmeRex.Controls
                 try
                 {
                     if (comboBoxPSensInUse.SelectedItem != null)
-                        st = !((ComboBox_BoolString)comboBoxPSensInUse.SelectedItem).Value || comboBoxPSensInUse.Visibility != Visibility.Visible;
+                        st = !((ComboBox_BoolString)comboBoxPSensInUse.SelectedItem).Value || !_enableShowPSens;
                 }
                 catch (Exception ex) { }
 
