@@ -29,8 +29,8 @@ namespace BelmeRex.Controls
             {
             PanelHeader v = (PanelHeader)depObj;
             Label label = v.text;
-            // Setting MyText to null throws here, because ToString is called on the new value.
-            label.Content = args.NewValue.ToString();
+            // Setting MyText to null clears the label's content.
+            label.Content = args.NewValue as string;
             }
         #endregion
 
