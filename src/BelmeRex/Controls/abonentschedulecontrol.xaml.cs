@@ -246,7 +246,7 @@ namespace BelmeRex.Controls
                 catch (System.Exception) { }
             }
             catch (System.Exception) { }
-            // GetValues decides by IsVisible which fields to read, so the panels must match the
+            // GetValues decides by panel visibility which fields to read, so the panels must match the
             // loaded mode even when the selection did not change.
             UpdateControlsVisibility();
         }
@@ -279,9 +279,9 @@ namespace BelmeRex.Controls
                 catch (System.Exception ex) { WindowAppSettings.ShowExceptionMessageBox(ex.Message); }
                 try
                 {
-                    // IsVisible is also false while the control or any ancestor is not displayed,
-                    // and then the fixed default is written.
-                    if (comboBoxDay.IsVisible)
+                    // A collapsed panel means the mode does not use the field, and then the fixed
+                    // default is written.
+                    if (panelDay.Visibility == Visibility.Visible)
                     {
                         if (comboBoxDay.SelectedItem != null)
                             settings.Day = ((ComboBox_Byte)comboBoxDay.SelectedItem).Byte;
@@ -297,7 +297,7 @@ namespace BelmeRex.Controls
                 catch (System.Exception ex) { WindowAppSettings.ShowExceptionMessageBox(ex.Message); }
                 try
                 {
-                    if (comboBoxHour.IsVisible)
+                    if (panelHour.Visibility == Visibility.Visible)
                     {
                         if (comboBoxHour.SelectedItem != null)
                             settings.Hour = ((ComboBox_Byte)comboBoxHour.SelectedItem).Byte;
