@@ -3126,6 +3126,7 @@ namespace BelmeRex.Modem
 			catch (Exception exc)
 			{
 				NotifyException(GetMethodName(MethodInfo.GetCurrentMethod()), exc.Message);
+				_machineSubState = 255;
 			}
 			return result;
 		}
@@ -3174,7 +3175,7 @@ namespace BelmeRex.Modem
 						streamType = 0x0002;
 					}
 
-					byte[] firmwareUpdateData2Write = new byte[fwHeaderSize + curBlockSize];
+					byte[] firmwareUpdateData2Write = new byte[fwHeaderSize + curBlockSize + (curBlockSize & 1)];
 
 					/* Making write data array */
 					Array.Clear(firmwareUpdateData2Write, 0, firmwareUpdateData2Write.Length);
