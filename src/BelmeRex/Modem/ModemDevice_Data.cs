@@ -196,7 +196,7 @@ namespace BelmeRex.Modem
 
             if ((sourceParam = pd.GetParam(addr)) != null)
             {
-                ModemDevice_ParamsDescr.Param destParam = new ModemDevice_ParamsDescr.Param(sourceParam.Addr, sourceParam.PublicType, sourceParam.ValueType, sourceParam.Access, sourceParam.Length, sourceParam.StrName, sourceParam.List);
+                ModemDevice_ParamsDescr.Param destParam = new ModemDevice_ParamsDescr.Param(sourceParam.Addr, sourceParam.PublicType, sourceParam.ValueType, sourceParam.Access, sourceParam.Length, sourceParam.StrName, sourceParam.List, sourceParam.DateTimeType);
 
                 this.CorrectAccess(destParam);
 
