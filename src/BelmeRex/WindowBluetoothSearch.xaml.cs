@@ -209,7 +209,10 @@ namespace BelmeRex
                 // re-enters itself through Invoke, which blocks until it completes.
                 if (this.Dispatcher.CheckAccess())
                 {
-                    bleDevicesList.Items.Refresh();     // I've seen it crash in reset
+                    lock (_sync)
+                    {
+                        bleDevicesList.Items.Refresh();     // I've seen it crash in reset
+                    }
                 }
                 else
                 {
