@@ -115,6 +115,7 @@ namespace BelmeRex
                 // Setting _deviceWatcher to null makes every pending handler's sender ==
                 // _deviceWatcher test fail. Late watcher events then never touch the lists nulled
                 // here.
+                StopBleDeviceWatcher();
                 KnownDevices.Clear();
                 UnknownDevices.Clear();
                 KnownDevices = null;
@@ -255,7 +256,10 @@ namespace BelmeRex
                 _deviceWatcher.EnumerationCompleted -= DeviceWatcher_EnumerationCompleted;
                 _deviceWatcher.Stopped -= DeviceWatcher_Stopped;
 
-                _deviceWatcher.Stop();
+                if (_deviceWatcher.Status == DeviceWatcherStatus.Started || _deviceWatcher.Status == DeviceWatcherStatus.EnumerationCompleted)
+                {
+                    _deviceWatcher.Stop();
+                }
                 _deviceWatcher = null;
             }
         }
@@ -323,7 +327,7 @@ namespace BelmeRex
                             if (sender == _deviceWatcher)
                             {
                                 BluetoothLEDevice dev = BluetoothLEDevice.FromIdAsync(deviceInfo.Id).GetAwaiter().GetResult();
-                                AddDebugLog(String.Format("DeviceWatcher_Added: ID={0}, Name={1}, IsConnectable={2}", deviceInfo.Id, dev.BluetoothAddress.ToString("X16"), BluetoothLEDeviceDisplay.GetIsConnectable(deviceInfo)));
+                                AddDebugLog(String.Format("DeviceWatcher_Added: ID={0}, Name={1}, IsConnectable={2}", deviceInfo.Id, dev?.BluetoothAddress.ToString("X16"), BluetoothLEDeviceDisplay.GetIsConnectable(deviceInfo)));
                                 // The Id is checked against both lists, so repeated Added events
                                 // never create duplicates.
                                 if (FindBluetoothLEDeviceDisplay(deviceInfo.Id) == null && FindUnknownDevices(deviceInfo.Id) == null)
