@@ -412,10 +412,10 @@ namespace BelmeRex
                     }
                     catch (Exception ex1)
                     {
-                        // On a parse failure the box only shows a zero date. The command is still
-                        // sent below with Chrono as Clear left it.
+                        // On a parse failure the box only shows a zero date. No command is sent.
                         strBuffer = String.Format("{0} {1}", DateFormatter.Date_DDMMYYYY(0, 0, 0), DateFormatter.Date_HHMMSS(0, 0, 0));
                         textBoxDateTime.Text = strBuffer;
+                        return;
                     }
                     SendServiceCmd(serviceCmd);
                 }
@@ -546,7 +546,7 @@ namespace BelmeRex
                     try
                     {
                         // Same date encoding as buttonSetChrono_Click: the year is sent as an
-                        // offset from 2000, and a failed parse leaves Chrono cleared.
+                        // offset from 2000, and a failed parse sends no command.
                         dtBuffer = DateTime.Parse(textBoxBatteryDateTime.Text);
                         serviceCmd.Chrono.Day = (Byte)dtBuffer.Day;
                         serviceCmd.Chrono.Mon = (Byte)dtBuffer.Month;
@@ -559,6 +559,7 @@ namespace BelmeRex
                     {
                         strBuffer = String.Format("{0} {1}", DateFormatter.Date_DDMMYYYY(0, 0, 0), DateFormatter.Date_HHMMSS(0, 0, 0));
                         textBoxBatteryDateTime.Text = strBuffer;
+                        return;
                     }
                     SendServiceCmd(serviceCmd);
                 }
