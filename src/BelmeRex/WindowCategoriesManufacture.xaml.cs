@@ -443,6 +443,10 @@ namespace BelmeRex
 					// The edited values are stored into ManufData4Write and saved locally, then
 					// read back into the boxes, so the boxes show the normalised text, e.g. serial
 					// 42 as "00000042", and the new production time.
+					// Both numbers are parsed first so that bad input stops the write before any
+					// field is changed or sent.
+					uint.Parse(this.textBoxSerial.Text);
+					ushort.Parse(this.textBoxDevType.Text);
 					this.StoreWritableValues(this._interParameters.MainManager.ModemDevice.Data.ManufData4Write);
 					this.UpdateWritableValues(this._interParameters.MainManager.ModemDevice.Data.ManufData4Write);
 					// A zero serial needs confirmation; answering No returns before anything is
