@@ -354,8 +354,9 @@ namespace BelmeRex {
         }
 
         /// <summary>
-        /// CollectSettings fills modemData.Settings itself, so the working settings take the UI
-        /// values before the file is written. A cancelled dialog returns false and saves nothing.
+        /// Like Write, it starts from the current Settings and CollectSettings fills
+        /// modemData.Settings4Write, so the file holds the UI values and Settings stays as read.
+        /// A cancelled dialog returns false and saves nothing.
         /// </summary>
         private void OnSaveSettings() {
             try {
@@ -371,8 +372,9 @@ namespace BelmeRex {
                 if (dlgSaveFile.ShowDialog().Value) {
                     ModemDevice_Data modemData = _interParameters.MainManager.ModemDevice.Data;                 
 
-                    if (CollectSettings(_ctrlModemSettings, modemData.Settings, modemData.Version)) {
-                        ModemDevice_SettingsSaver.SaveToBinFile(dlgSaveFile.FileName, modemData.Version, modemData.Settings, _interParameters.MainManager);
+                    modemData.Settings4Write.CopyFrom(modemData.Settings);
+                    if (CollectSettings(_ctrlModemSettings, modemData.Settings4Write, modemData.Version)) {
+                        ModemDevice_SettingsSaver.SaveToBinFile(dlgSaveFile.FileName, modemData.Version, modemData.Settings4Write, _interParameters.MainManager);
                     }
                 }
             } catch (Exception ex) {
@@ -414,7 +416,9 @@ namespace BelmeRex {
                         if (wndModemSettingsDlg.ShowDialog().Value) {
                             if (wndModemSettingsDlg.ApplyToWorkSettings) {
                                 ModemDevice_Data modemData = _interParameters.MainManager.ModemDevice.Data;
-                                modemData.Settings.CopyFrom(settings);
+                                if (!GetConnected()) {
+                                    modemData.Settings.CopyFrom(settings);
+                                }
 
                                 if (_ctrlModemSettings != null) {                                    
                                     // A paired device keeps its own version. The version from the
