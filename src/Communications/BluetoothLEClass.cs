@@ -506,7 +506,8 @@ namespace Communications
                     ShowBufferComm(string.Format("BLE IN >>> {0} ({1} bytes)", _name, colBytes.ToString("D4")), _tempBuffer1, 0, colBytes, false);
 
                     nPacketNumReceived++;
-                    for (i = 0; i < colBytes; i++)
+                    fTrailer = false;
+                    for (i = 0; i < colBytes && !fTrailer; i++)
                     {
                         if (stop)
                         {
@@ -549,8 +550,22 @@ namespace Communications
                         }
                     }
 
-                    // The trailer is examined only after the whole chunk is decoded. Four bytes is
-                    // the minimum: a 2-byte header plus a 2-byte CRC.
+                    // Bytes after an END marker are put back in front of the pending data so the
+                    // next frame is decoded on a later wake-up.
+                    if (fTrailer && i < colBytes)
+                    {
+                        lock (_readBufferSync)
+                        {
+                            int nLeft = Math.Min(colBytes - i, _readBuffer.Length - _readLength);
+                            Array.Copy(_readBuffer, 0, _readBuffer, nLeft, _readLength);
+                            Array.Copy(_tempBuffer1, i, _readBuffer, 0, nLeft);
+                            _readLength += nLeft;
+                        }
+                        _onRecevedEvent.Set();
+                    }
+
+                    // The trailer is examined once decoding stops at an END marker or the chunk
+                    // ends. Four bytes is the minimum: a 2-byte header plus a 2-byte CRC.
                     if (fTrailer)
                     {
                         if (responseLen >= 4)
@@ -571,12 +586,12 @@ namespace Communications
                                 _logger.OnInformation(ILoggerDescription.ExceptionSource.CommunicationChannel, strLog);
                             }
 
-                            if (checksummAtEnd == checksummNormal && (responseLen - 4) <= inBuffer.Length)
+                            if (checksummAtEnd == checksummNormal && (responseLen - 4) <= count)
                             {
                                 // The header and CRC are stripped. For example, a frame with
                                 // responseLen 7 yields 3 payload bytes copied from _rcvBuffer[2].
                                 nPacketLength = responseLen - 4;
-                                Array.Copy(_rcvBuffer, 2, inBuffer, 0, nPacketLength);
+                                Array.Copy(_rcvBuffer, 2, inBuffer, offset, nPacketLength);
                                 nBytesRead = nPacketLength;
                                 return ILoggerDescription.TypeError.no_error;
                             }

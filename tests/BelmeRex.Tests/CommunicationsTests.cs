@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonNamespace;
@@ -11,7 +13,8 @@ using Xunit;
 namespace BelmeRex.Tests
 {
     /// <summary>
-    /// SocketClass (the ipnet transport) against a listener on 127.0.0.1 started by each test.
+    /// SocketClass (the ipnet transport) against a listener on 127.0.0.1 started by each test, and
+    /// the BLE transport's frame reading.
     /// </summary>
     public class CommunicationsTests
     {
@@ -107,6 +110,37 @@ namespace BelmeRex.Tests
             SocketClass socket = new SocketClass();
             Assert.Equal(ILoggerDescription.TypeError.commerror_error, socket.OpenSocket("127.0.0.1", port));
             Assert.False(string.IsNullOrEmpty(socket.GetStrLastError()));
+        }
+
+        /// <summary>
+        /// Two BLE frames merged into one notification: each read returns one of them, in order,
+        /// at the offset it is given. The bytes are put where the notification handler puts them.
+        /// </summary>
+        [Fact]
+        public void Ble_MergedFramesAreReadOneByOneAtTheGivenOffset()
+        {
+            BindingFlags priv = BindingFlags.Instance | BindingFlags.NonPublic;
+            BluetoothLEClass ble = new BluetoothLEClass();
+            GC.SuppressFinalize(ble);
+            byte[] merged = new byte[0];
+            foreach (byte[] payload in new[] { new byte[] { 0x01, 0x7A, 0x03 }, new byte[] { 0x04, 0x05 } })
+            {
+                typeof(BluetoothLEClass).GetMethod("PrepareWriteBuffer", priv).Invoke(ble, new object[] { payload, 0, payload.Length });
+                byte[] frame = (byte[])typeof(BluetoothLEClass).GetField("_writeBuffer", priv).GetValue(ble);
+                int length = (int)typeof(BluetoothLEClass).GetField("_writeLength", priv).GetValue(ble);
+                merged = merged.Concat(frame.Take(length)).ToArray();
+            }
+            merged.CopyTo((byte[])typeof(BluetoothLEClass).GetField("_readBuffer", priv).GetValue(ble), 0);
+            typeof(BluetoothLEClass).GetField("_readLength", priv).SetValue(ble, merged.Length);
+            ((AutoResetEvent)typeof(BluetoothLEClass).GetField("_onRecevedEvent", priv).GetValue(ble)).Set();
+
+            byte[] buffer = new byte[16];
+            int read = 0;
+            bool stop = false;
+            Assert.Equal(ILoggerDescription.TypeError.no_error, ble.ReadAnyData(buffer, 3, buffer.Length - 3, 1000, ref read, ref stop));
+            Assert.Equal(new byte[] { 0, 0, 0, 0x01, 0x7A, 0x03 }, buffer.Take(3 + read).ToArray());
+            Assert.Equal(ILoggerDescription.TypeError.no_error, ble.ReadAnyData(buffer, 0, buffer.Length, 1000, ref read, ref stop));
+            Assert.Equal(new byte[] { 0x04, 0x05 }, buffer.Take(read).ToArray());
         }
     }
 }
