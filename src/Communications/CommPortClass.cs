@@ -221,6 +221,7 @@ namespace Communications
                     // is not open returns no_error.
                     _handle.Close();
                     _unsafehandle = null;
+                    _msTimeout = -1;
                 }
             }
             catch (InvalidOperationException exc)
@@ -628,9 +629,9 @@ namespace Communications
                     errorOperation = ILoggerDescription.TypeError.timeout_error;
                     break;
                 }
-                // Reads into the rest of the buffer after offset, up to inBuffer.Length - offset
+                // Reads into the buffer after offset, up to count
                 // bytes.
-                errorOperation = ReadData(inBuffer, offset, (inBuffer.Length - offset), ref nBytesRead);
+                errorOperation = ReadData(inBuffer, offset, count, ref nBytesRead);
                 // Received data or any non-timeout error ends the loop. Only a read that timed out
                 // is repeated.
                 if (errorOperation != ILoggerDescription.TypeError.timeout_error)
