@@ -1967,6 +1967,8 @@ namespace OscillNamespace
         {
             try
             {
+                lock (m_sync)
+                {
                 Graphics g = e.Graphics;
                 if (m_repaintClient)
                 {
@@ -1993,6 +1995,7 @@ namespace OscillNamespace
                 PaintGrid(g);
                 PaintCurrent(g);
                 PaintSprites(g);
+                }
             }
             catch (Exception ex) { AddLog(ex); }
         }
