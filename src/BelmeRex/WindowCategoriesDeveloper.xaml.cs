@@ -394,7 +394,7 @@ namespace BelmeRex
 
                     serviceCmd.Clear();
 
-                    serviceCmd.Cmd = 1;
+                    serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_date_time_service_cmd;
                     try
                     {
                         // Parse uses the current culture, so the text DateFormatter produces must
@@ -518,7 +518,7 @@ namespace BelmeRex
 
                     // Command code 12 carries the battery count in UShort, capacity in ULong and
                     // the install date in Chrono.
-                    serviceCmd.Cmd = 12;
+                    serviceCmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
                     try
                     {
                         serviceCmd.UShort = ushort.Parse(textBoxBatteryCnt.Text);

@@ -1025,8 +1025,8 @@ namespace BelmeRex
                         {
                             // Abonent 0 maps to command 2 and abonent 1 to command 3. Any other
                             // value leaves Cmd as Clear() set it.
-                            case 0: cmd.Cmd = 2; break;
-                            case 1: cmd.Cmd = 3; break;
+                            case 0: cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.connect_abonent1_service_cmd; break;
+                            case 1: cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.connect_abonent2_service_cmd; break;
                         }
 
                         // The server index is sent zero-based, so the third server is 2.
@@ -1057,7 +1057,7 @@ namespace BelmeRex
                         // This layout differs from the server check: here the abonent goes in
                         // UShort and the server in ULong. Both are zero-based, the same as the
                         // button handlers pass them.
-                        cmd.Cmd = 30; cmd.UShort = (ushort)abonent; cmd.ULong = (ushort)server;
+                        cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.set_active_server_service_cmd; cmd.UShort = (ushort)abonent; cmd.ULong = (ushort)server;
 
                         SendServiceCmd(cmd);
                     }
@@ -1083,7 +1083,7 @@ namespace BelmeRex
 
                         // The SMS test sends only the command code and ULong. The phone number
                         // shown in the row is not part of the command.
-                        cmd.Cmd = 4; cmd.ULong = 5000;
+                        cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.send_sms_text1_service_cmd; cmd.ULong = 5000;
 
                         SendServiceCmd(cmd);
                     }
@@ -1107,7 +1107,7 @@ namespace BelmeRex
                         ModemDevice_ServiceCmd cmd = new ModemDevice_ServiceCmd();
                         cmd.Clear();
 
-                        cmd.Cmd = 6; cmd.ULong = 5000;
+                        cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.sync_clock_service_cmd; cmd.ULong = (uint)ModemDevice_ServiceCmd.tSyncTimeout.def_timeout_period;
 
                         SendServiceCmd(cmd);
                     }
@@ -1170,7 +1170,7 @@ namespace BelmeRex
                         cmd.Clear();
 
                         // The pressure sensor test carries no arguments beyond the command code.
-                        cmd.Cmd = 29;
+                        cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.update_pressure_service_cmd;
 
                         SendServiceCmd(cmd);
                     }
@@ -1197,7 +1197,7 @@ namespace BelmeRex
                         ModemDevice_ServiceCmd cmd = new ModemDevice_ServiceCmd();
                         cmd.Clear();
 
-                        cmd.Cmd = 25;
+                        cmd.Cmd = (ushort)ModemDevice_ServiceCmd.tServiceCmdCode.switch_active_sim_service_cmd;
 
                         SendServiceCmd(cmd);
                     }
