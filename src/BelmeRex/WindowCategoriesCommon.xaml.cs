@@ -1533,7 +1533,7 @@ namespace BelmeRex
                     {
                         try
                         {
-                            wnd.Owner = (Window)(_interParameters.MainWnd);
+                            wnd.Owner = _interParameters.MainWnd;
                         }
                         catch (Exception)
                         {                            
@@ -1720,7 +1720,7 @@ namespace BelmeRex
                     {
                         try
                         {
-                            wnd.Owner = (Window)(_interParameters.MainWnd);
+                            wnd.Owner = _interParameters.MainWnd;
                         }
                         catch (Exception)
                         {                            

@@ -1453,7 +1453,7 @@ namespace BelmeRex
                         hasP1Connected = (data.Settings.Inputs.Dp1Conf & 0x1) != 0;
 
                     // Update pressure value
-                    if ((bool)connected)
+                    if (connected)
                     {
                         if (hasP1Connected)
                         {
@@ -1493,7 +1493,7 @@ namespace BelmeRex
                     }
 
                     // Update pressure state
-                    if ((bool)connected)
+                    if (connected)
                     {
                         if (hasP1Connected)
                         {

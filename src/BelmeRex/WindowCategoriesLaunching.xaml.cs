@@ -393,7 +393,7 @@ namespace BelmeRex
 
                     // Reacts only to writes whose caller is this window. Completions of writes
                     // started from other pages are skipped.
-                    if (ReferenceEquals(interParameters.Params4WriteCaller, this as Object))
+                    if (ReferenceEquals(interParameters.Params4WriteCaller, this))
                     {
                         OnWriteCompleted(interParameters);
                     }
@@ -766,7 +766,7 @@ namespace BelmeRex
                             {
                                 servers[idx].labelCol2.Content = string.Format("{0}:{1}",
                                     abonent.Server[idx].Url, abonent.Server[idx].Port.ToString());
-                                servers[idx].labelCol2.Foreground = connected ? Brushes.DarkGreen : (Brush)Brushes.DarkGray;
+                                servers[idx].labelCol2.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkGray;
                             }
                             else
                             {
@@ -804,7 +804,7 @@ namespace BelmeRex
                 if ((settings.SMS.PhoneNumber != null) && !settings.SMS.PhoneNumber.Equals(""))
                 {
                     ctrTestSendSMS.labelCol2.Content = string.Format("{0}", settings.SMS.PhoneNumber);
-                    ctrTestSendSMS.labelCol2.Foreground = connected ? Brushes.DarkGreen : (Brush)Brushes.DarkGray;
+                    ctrTestSendSMS.labelCol2.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkGray;
                 }
                 else
                 {
@@ -827,7 +827,7 @@ namespace BelmeRex
                 {
                     ctrTestClockSync.labelCol2.Content = string.Format("{0}:{1}",
                          settings.SntpServer.Url, settings.SntpServer.Port.ToString());
-                    ctrTestClockSync.labelCol2.Foreground = connected ? Brushes.DarkGreen : (Brush)Brushes.DarkGray;
+                    ctrTestClockSync.labelCol2.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkGray;
                 }
                 else
                 {
@@ -846,7 +846,7 @@ namespace BelmeRex
             {
                 ctrTestFlowmeter.labelCol2.Content = string.Format("{0} {1}",
                     "RS-485", ModemDevice_Settings.GetBaudRateValue((ModemDevice_Settings.tBaudRate)settings.Rs485.BaudRate));
-                ctrTestFlowmeter.labelCol2.Foreground = connected ? Brushes.DarkGreen : (Brush)Brushes.DarkGray;
+                ctrTestFlowmeter.labelCol2.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkGray;
 
                 // The flowmeter has no slot in CmdServStatus. Its row shows the local
                 // _readModemStatus instead, which readFlowmeter and OnReadFlowmeter keep up to
@@ -862,7 +862,7 @@ namespace BelmeRex
             {
                 ctrTestPSensor.labelCol2.Content = string.Format("{0}",
                     "1Wire");
-                ctrTestPSensor.labelCol2.Foreground = connected ? Brushes.DarkGreen : (Brush)Brushes.DarkGray;
+                ctrTestPSensor.labelCol2.Foreground = connected ? Brushes.DarkGreen : Brushes.DarkGray;
 
                 cmdStatus = status.CmdServStatus[8];
                 UpdateUIControls_OneControl(ctrTestPSensor, cmdStatus, connected, str_NotAvailable);

@@ -363,7 +363,7 @@ namespace BelmeRex
 				for (int i = 0; i < this.comboBoxModification.Items.Count; i++)
 				{
 					WindowCategoriesManufacture.WindowCategoriesManufacture_ComboModif item = (WindowCategoriesManufacture.WindowCategoriesManufacture_ComboModif)this.comboBoxModification.Items[i];
-					if ((int)item.Modif == (int)data.Manuf.Modification)
+					if (item.Modif == data.Manuf.Modification)
 					{
 						this.comboBoxModification.SelectedItem = item;
 					}

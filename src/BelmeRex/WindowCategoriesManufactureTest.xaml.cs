@@ -1429,7 +1429,7 @@ namespace BelmeRex
 
 				// D8 pads to at least eight digits: 42 becomes "00000042", and 99999999 plus one
 				// becomes "100000000".
-				textSerial.Text = ((uint)val).ToString("D" + 8);
+				textSerial.Text = val.ToString("D" + 8);
 			}
 			catch (Exception) { }
 		}
@@ -1456,7 +1456,7 @@ namespace BelmeRex
 		{
 			WindowLabelData wnd = new WindowLabelData();
 			// The dialog is owned by the main window, so it requires parameters to be attached.
-			wnd.Owner = (Window)this._interParameters.MainWnd;
+			wnd.Owner = this._interParameters.MainWnd;
 			wnd.ShowDialog();
 		}
 

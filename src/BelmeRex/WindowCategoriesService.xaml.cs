@@ -305,7 +305,7 @@ namespace BelmeRex
                     BelmeRex.Source.InterParameters interParameters = (Object)e as BelmeRex.Source.InterParameters;
                     // Only completions of writes whose caller is this window go to
                     // OnWriteCompleted. Writes started elsewhere just refresh the buttons.
-                    if ((Object)interParameters.Params4WriteCaller == (Object)this)
+                    if (interParameters.Params4WriteCaller == this)
                     {
                         OnWriteCompleted(interParameters);
                     }
@@ -362,7 +362,7 @@ namespace BelmeRex
             try
             {
                 // Records visibility in _mainCtrlIsVisible for the window.
-                bool visible = (bool)(_mainCtrlIsVisible = (((UIElement)sender).IsVisible));
+                bool visible = (_mainCtrlIsVisible = ((UIElement)sender).IsVisible);
             }
 
             catch (Exception exp)
@@ -612,7 +612,7 @@ namespace BelmeRex
                     // For the RS-485 transit-enable command, UShort is set to zero explicitly.
                     if (command == BelmeRex.Modem.ModemDevice_ServiceCmd.tServiceCmdCode.ble_rs485_transit_enable_service_cmd)
                     {
-                        cmd.UShort = (UInt16)0;
+                        cmd.UShort = 0;
                     }
                     try
                     {
@@ -650,7 +650,7 @@ namespace BelmeRex
                         // Progress is written bytes over total length, times 100. For example, 512
                         // of 2048 gives 25. The label shows it rounded to a whole number by "F0".
                         // This only runs while paired.
-                        percent = ((float)param.FirmwareUpdateBinDataWritten / (float)param.FirmwareUpdateBinDataLength) * 100;
+                        percent = ((float)param.FirmwareUpdateBinDataWritten / param.FirmwareUpdateBinDataLength) * 100;
                         progressFirmwareUpdate.Value = percent;
                         labelFirmwareUpdate.Content = String.Format("{0} {1}{2}", CommonNamespace.StringProvider.GetString("Common_Completed"), CommonNamespace.FloatFormatter.Set(percent, "F0"), "%");
                     }
@@ -766,7 +766,7 @@ namespace BelmeRex
                             cmd.Cmd = (UInt16)Modem.ModemDevice_ServiceCmd.tServiceCmdCode.set_battery_service_cmd;
                             // The count sent is fixed at 2. The hidden comboNumberOfBatteries is
                             // not read here.
-                            cmd.UShort = (UInt16)(1 + 1);
+                            cmd.UShort = 1 + 1;
                             try
                             {
                                 // Capacity is sent scaled by 1,000,000 as an unsigned 32-bit

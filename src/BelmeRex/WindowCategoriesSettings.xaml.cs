@@ -58,7 +58,7 @@ namespace BelmeRex {
             // Takes the first child whose exact runtime type is ModemSettingsControl; a subclass
             // would not match. Exceptions during the search are swallowed.
             try {
-                if ((object)dockPanelContent.Children != null) {
+                if (dockPanelContent.Children != null) {
                     for (int i = 0; i<dockPanelContent.Children.Count; i++) {
                         if (dockPanelContent.Children[i].GetType()==typeof(ModemSettingsControl)) {
                             this._ctrlModemSettings=(ModemSettingsControl)dockPanelContent.Children[i];
@@ -260,7 +260,7 @@ namespace BelmeRex {
         /// returned. Also passed as the validator to WindowModemSettingsDlg.
         /// </summary>
         private static bool CollectSettings(ModemSettingsControl ctrl, ModemDevice_Settings settings, ModemDevice_Version version) {
-            if ((object)ctrl!=null && ctrl.GetValues(settings)) {
+            if (ctrl!=null && ctrl.GetValues(settings)) {
                 // проверка правильности заполнения параметров
                 if (!SimpleCheckSettings(settings, version)) {
                     return false;

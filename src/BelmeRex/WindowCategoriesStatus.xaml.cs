@@ -230,7 +230,7 @@ namespace BelmeRex
                     text += string.Format("Battery capacity left = {0} Ah\r\n",
                                 FloatFormatter.
                                     SetD(
-                                        ((double)modem.Status.BatCapacityLeft) / (double)1000000.0,
+                                        ((double)modem.Status.BatCapacityLeft) / 1000000.0,
                                         "F7"));
 
                     // Scaled by the same factor of 1,000,000 and printed with seven decimals:
@@ -238,7 +238,7 @@ namespace BelmeRex
                     text += string.Format("Battery resource {0} (%)\r\n",
                                 FloatFormatter.
                                     SetD(
-                                        ((double)modem.Status.ResourceLeft) / (double)1000000.0,
+                                        ((double)modem.Status.ResourceLeft) / 1000000.0,
                                         "F7"));
 
                     float hours = modem.Status.EstimatedTimeLeft;
@@ -314,7 +314,7 @@ namespace BelmeRex
                                 FloatFormatter.
                                         SetD(
                                             ((double)modem.BatterySetup.
-                                            BatteryCapacityInitial) / (double)1000000.0,
+                                            BatteryCapacityInitial) / 1000000.0,
                                             "F1"));
 
                     text += string.Format("Battery cnt {0}\r\n",

@@ -39,7 +39,7 @@ namespace BelmeRex
             {
                 if (this.gridQRCodeHolder.Children[i].GetType() == typeof(LabelDataControl))
                 {
-                    _qrCodeCtrl = (LabelDataControl)this.gridQRCodeHolder.Children[i] as LabelDataControl;
+                    _qrCodeCtrl = (LabelDataControl)this.gridQRCodeHolder.Children[i];
                     break;
                 }
             }

@@ -28,7 +28,7 @@ namespace BelmeRex
             {
                 if (this.reportContent.Children[i].GetType() == typeof(LabelDataControl))
                 {
-                    _qrCodeCtrl = (LabelDataControl)this.reportContent.Children[i] as LabelDataControl;
+                    _qrCodeCtrl = (LabelDataControl)this.reportContent.Children[i];
                     break;
                 }
             }

@@ -57,7 +57,7 @@ namespace BelmeRex
                     {
                         if (this.settingsContainer.Children[i].GetType() == typeof(ModemSettingsControl))
                         {
-                            _ctrlModemSettings = (ModemSettingsControl)this.settingsContainer.Children[i] as ModemSettingsControl;
+                            _ctrlModemSettings = (ModemSettingsControl)this.settingsContainer.Children[i];
                             break;
                         }
                     }

@@ -333,7 +333,7 @@ namespace Communications
                         Array.Copy(HART_PITERFLOW_P2P_SERIAL, 0, _buf.TxBuffer, _buf.TxLength, HART_PITERFLOW_P2P_SERIAL.Length);
                         _buf.TxLength += HART_PITERFLOW_P2P_SERIAL.Length;
 
-                        _buf.TxBuffer[_buf.TxLength] = (byte)CommunicationParams.HART_PITERFLOW_FUNCTION;
+                        _buf.TxBuffer[_buf.TxLength] = CommunicationParams.HART_PITERFLOW_FUNCTION;
                         _buf.TxLength++;
 
                         //Длина данных в пакете

@@ -1384,7 +1384,7 @@ namespace OscillNamespace
                 Rectangle r = m_plotrect;
                 if (m_maxPoints > 0)
                 {
-                    m_xmul = ((float)r.Width) / ((float)(m_maxPoints - 1));
+                    m_xmul = ((float)r.Width) / (m_maxPoints - 1);
                 }
                 else
                 {

@@ -630,7 +630,7 @@ namespace ProtocolNamespace
                                 if (par.RegsR > 0)
                                 {
                                     // Data follows address, function and byte count.
-                                    Array.Copy(par.bufPar.RxBuffer, 3, par.dest, (int)par.destoffset, (int)(par.RegsR * (UInt32)2));
+                                    Array.Copy(par.bufPar.RxBuffer, 3, par.dest, (int)par.destoffset, (int)(par.RegsR * 2));
                                     isDataPresent = true;
                                 }
                                 break;
@@ -639,7 +639,7 @@ namespace ProtocolNamespace
                                 {
                                     // Data follows address, function, response length,
                                     // sub-response length and reference type.
-                                    Array.Copy(par.bufPar.RxBuffer, 5, par.dest, (int)par.destoffset, (int)(par.RegsR * (UInt32)2));
+                                    Array.Copy(par.bufPar.RxBuffer, 5, par.dest, (int)par.destoffset, (int)(par.RegsR * 2));
                                     isDataPresent = true;
                                 }
                                 break;
@@ -647,7 +647,7 @@ namespace ProtocolNamespace
                                 if (par.RegsR > 0)
                                 {
                                     // Data starts at byte 6 of the 0x48 reply.
-                                    Array.Copy(par.bufPar.RxBuffer, (3 + 2 + 1), par.dest, (int)par.destoffset, (int)(par.RegsR * (UInt32)2));
+                                    Array.Copy(par.bufPar.RxBuffer, (3 + 2 + 1), par.dest, (int)par.destoffset, (int)(par.RegsR * 2));
                                     isDataPresent = true;
                                 }
                                 break;

@@ -223,7 +223,7 @@ namespace BelmeRex.Controls
                 catch (System.Exception) { }
                 try
                 {
-                    comboBoxHour.SelectedIndex = (int)settings.Hour;
+                    comboBoxHour.SelectedIndex = settings.Hour;
                 }
                 catch (System.Exception) { }
                 try

@@ -452,7 +452,7 @@ namespace BelmeRex.Modem
 					_repeatCnt,
 					_communicationProtocol.Channel.Buffer,
 					_netAddr,
-					(byte)0x04,
+					0x04,
 					addr,
 					regcnt,
 					dataDst,
@@ -496,7 +496,7 @@ namespace BelmeRex.Modem
 					_repeatCnt,
 					_communicationProtocol.Channel.Buffer,
 					_netAddr,
-					(byte)0x10,
+					0x10,
 					addr,
 					(uint)(data.Length / 2),
 					dataSrc,
@@ -726,7 +726,7 @@ namespace BelmeRex.Modem
 				byte[] dataDst = _data.MemoryMap.MemoryMap;
 
 				NotifyInformation(CommonNamespace.StringProvider.GetString("Queries_GetVersion"));
-				if ((result = ReadDataDiapason((ushort)addr, (ushort)(size / 2), dataDst,
+				if ((result = ReadDataDiapason(addr, (ushort)(size / 2), dataDst,
 					protoType)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 				{
 					if ((len = _data.Version.FromBuffer(dataDst, addr * 2, _logger)) == size)
@@ -912,7 +912,7 @@ namespace BelmeRex.Modem
 			try
 			{
 				addr = paramAccessLevel.Addr;
-				cnt = (uint)1;
+				cnt = 1;
 				strParam = string.Format("{0} \"{1}\"", CommonNamespace.StringProvider.GetString("Messages_ReadParam"), "Access level");
 
 				NotifyInformation(strParam);
@@ -971,7 +971,7 @@ namespace BelmeRex.Modem
 				// C runtime time() gives Unix time in seconds, truncated to 32 bits. BitConverter
 				// stores it in host byte order at bytes 16..19 before the 20-byte block is written
 				// back.
-				byte[] arrTime = BitConverter.GetBytes(time((uint)0));
+				byte[] arrTime = BitConverter.GetBytes(time(0));
 				Array.Copy(arrTime, 0, _autorizationArray, 16, 4);
 
 				addr = paramAuth.Addr;
@@ -1948,7 +1948,7 @@ namespace BelmeRex.Modem
 						case ModemDevice_ParamsDescr.Param.tPublicType.ServiceCmd:
 							if (param.ByteArray != null)
 							{
-								byte[] arr = (byte[])param.ByteArray;
+								byte[] arr = param.ByteArray;
 								if (arr.Length == ModemDevice_ServiceCmd.Size)
 								{
 									ModemDevice_ServiceCmd paramServiceCmd = new ModemDevice_ServiceCmd();
@@ -2741,7 +2741,7 @@ namespace BelmeRex.Modem
 							}
 							ModemDevice_ServiceCmd cmdSettingsWrite = new ModemDevice_ServiceCmd();
 							cmdSettingsWrite.Cmd = (byte)ModemDevice_ServiceCmd.tServiceCmdCode.ble_rs485_transit_enable_service_cmd;
-							cmdSettingsWrite.UShort = (ushort)0;
+							cmdSettingsWrite.UShort = 0;
 							if ((result = SendServiceCmd(cmdSettingsWrite)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 							{
 								_machineSubState++;
@@ -2864,11 +2864,11 @@ namespace BelmeRex.Modem
 				byte[] dataDst = _slaveMemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
-				ushort addr = (ushort)0;
-				uint size = (ushort)43;
+				ushort addr = 0;
+				uint size = 43;
 
 				NotifyInformation("Read flowmeter description");
-				if ((result = ReadDataDiapason((ushort)addr, (ushort)(size), dataDst,
+				if ((result = ReadDataDiapason(addr, (ushort)(size), dataDst,
 					proto)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 				{
 					ushort version = _slaveMemoryMap.GetUInt16(0, _logger);
@@ -2894,11 +2894,11 @@ namespace BelmeRex.Modem
 				byte[] dataDst = _slaveMemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
-				ushort addr = (ushort)570;
-				uint size = (ushort)2;
+				ushort addr = 570;
+				uint size = 2;
 
 				NotifyInformation("Read flowmeter serial number");
-				if ((result = ReadDataDiapason((ushort)addr, (ushort)(size), dataDst,
+				if ((result = ReadDataDiapason(addr, (ushort)(size), dataDst,
 					proto)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 				{
 					// Registers 570..571 land at bytes 1140..1143, so the slave map must be at
@@ -2926,11 +2926,11 @@ namespace BelmeRex.Modem
 				byte[] dataDst = _slaveMemoryMap.MemoryMap;
 				Communications.CommunicationParams.tProtocol proto = _communicationProtocol.Channel.Params.Protocol;
 
-				ushort addr = (ushort)96;
+				ushort addr = 96;
 				uint size = 24;
 
 				NotifyInformation("Read flowmeter data");
-				if ((result = ReadDataDiapason((ushort)addr, (ushort)(size), dataDst,
+				if ((result = ReadDataDiapason(addr, (ushort)(size), dataDst,
 					proto)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 				{
 					// Each getter takes a register address inside the 96..119 block just read:
@@ -2972,7 +2972,7 @@ namespace BelmeRex.Modem
 					param = _data.GetParam(ModemDevice_ParamsDescr.Param.tPublicType.ServiceCmd);
 					cmd.ToBuffer(dataSrc, 0, _logger);
 
-					if ((result = WriteDataDiapason((ushort)param.Addr, dataSrc, ref errCode,
+					if ((result = WriteDataDiapason(param.Addr, dataSrc, ref errCode,
 						_communicationProtocol.Channel.Params.Protocol)) == CommonNamespace.ILoggerDescription.TypeError.no_error)
 					{
 						NotifyInformation(CommonNamespace.StringProvider.GetString("fSuccess"));
@@ -3181,8 +3181,8 @@ namespace BelmeRex.Modem
 					Array.Clear(firmwareUpdateData2Write, 0, firmwareUpdateData2Write.Length);
 					// Header layout: stream type at byte 0, image offset at byte 4, data from byte
 					// 12 (0xC). Bytes 2..3 and 8..11 stay zero from the clear above.
-					CommonNamespace.Common.UInt16ToBuffer((ushort)streamType, firmwareUpdateData2Write, 0, ref addr);
-					CommonNamespace.Common.UInt32ToBuffer((uint)_firmwareUpdateBinDataWritten, firmwareUpdateData2Write, 4, ref addr);
+					CommonNamespace.Common.UInt16ToBuffer(streamType, firmwareUpdateData2Write, 0, ref addr);
+					CommonNamespace.Common.UInt32ToBuffer(_firmwareUpdateBinDataWritten, firmwareUpdateData2Write, 4, ref addr);
 
 					Array.Copy(_firmwareUpdateBinData, _firmwareUpdateBinDataWritten, firmwareUpdateData2Write, 0xC, curBlockSize);
 
@@ -3434,8 +3434,8 @@ namespace BelmeRex.Modem
 				} while (finished.Value == false);
 				if (responseOk.Value)
 				{
-					from = (uint)fromByReference.Value;
-					to = (uint)toByReference.Value;
+					from = fromByReference.Value;
+					to = toByReference.Value;
 					return true;
 				}
 				return false;

@@ -609,11 +609,11 @@ namespace BelmeRex.Modem
                 _signalStrengthSIM2 = buffer[offset + sizeCopied];
                 sizeCopied += Marshal.SizeOf(_signalStrengthSIM2);
                 // OperatorNameSIM1
-                _operatorNameSIM1 = Common.GetStringFromByteArray(buffer, (int)(offset + sizeCopied), OPERATOR_NAME_SIZE);
+                _operatorNameSIM1 = Common.GetStringFromByteArray(buffer, offset + sizeCopied, OPERATOR_NAME_SIZE);
                 if (_operatorNameSIM1 == null) { _operatorNameSIM1 = ""; }
                 sizeCopied += OPERATOR_NAME_SIZE;
                 // OperatorNameSIM2
-                _operatorNameSIM2 = Common.GetStringFromByteArray(buffer, (int)(offset + sizeCopied), OPERATOR_NAME_SIZE);
+                _operatorNameSIM2 = Common.GetStringFromByteArray(buffer, offset + sizeCopied, OPERATOR_NAME_SIZE);
                 if (_operatorNameSIM2 == null) { _operatorNameSIM2 = ""; }
                 sizeCopied += OPERATOR_NAME_SIZE;
                 // ModemStatusCommand

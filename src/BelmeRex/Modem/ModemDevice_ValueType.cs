@@ -85,9 +85,9 @@ namespace BelmeRex.Modem
                 bufIdx += _chrono.ToBuffer(buffer, offset + bufIdx, logger);
                 // bufIdx goes by ref and no += follows, so the helper is what moves it past the
                 // two bytes.
-                Common.UInt16ToBuffer((UInt16)_dataType, buffer, offset + bufIdx, ref bufIdx);
-                Common.UInt16ToBuffer((UInt16)_recNum, buffer, offset + bufIdx, ref bufIdx);
-                Common.UInt16ToBuffer((UInt16)_res0, buffer, offset + bufIdx, ref bufIdx);
+                Common.UInt16ToBuffer(_dataType, buffer, offset + bufIdx, ref bufIdx);
+                Common.UInt16ToBuffer(_recNum, buffer, offset + bufIdx, ref bufIdx);
+                Common.UInt16ToBuffer(_res0, buffer, offset + bufIdx, ref bufIdx);
             }
             catch (Exception ex)
             {

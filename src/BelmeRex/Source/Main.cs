@@ -113,7 +113,7 @@ namespace BelmeRex.Source
                     MainManager.ModemDevice.StrUserPassword = "";
                     param = MainManager.ModemDevice.Data.GetParam(ModemDevice_ParamsDescr.Param.tPublicType.ServiceCmd);
                     obj.Clear();
-                    obj.Cmd = (byte)0;
+                    obj.Cmd = 0;
                     obj.ToBuffer(array, 0, _mainManager);
 
                     // Clearing first makes this the only queued write; anything queued earlier on
