@@ -571,7 +571,7 @@ namespace Communications
                         if (responseLen >= 4)
                         {
                             // The header length is big-endian and is only logged. Acceptance
-                            // depends on the CRC and on whether the payload fits in inBuffer.
+                            // depends on the CRC and on whether the payload fits in count.
                             int realDataLen = (_rcvBuffer[0] << 8) & 0xFF00 | (_rcvBuffer[1] & 0x00FF);
                             int checksummAtEnd = CheckSumm.Crc16(_rcvBuffer, responseLen - 2);
                             // The CRC is stored little-endian, the opposite byte order from the
