@@ -178,8 +178,8 @@ namespace BelmeRex {
             try
             {
                 // A selection is required only when both an initial value and a list were given.
-                // Otherwise OK closes with Value unchanged.
-                if ( _value != null && _list != null )
+                // With no initial value, a chosen item is taken; with none chosen, OK closes with Value unchanged.
+                if ( _list != null && ( _value != null || comboBoxValue.SelectedIndex != -1 ) )
                 {
                     if ( comboBoxValue.SelectedIndex == -1 )
                     {
